@@ -438,3 +438,30 @@ namespace AlvaBex.CentralMatriculas
 
         public string EscalaoAbonoFamilia { get; set; }
     }
+
+    /// <summary>
+    /// Names the element of each entry of MatriculaPai.Items: one member per element name there.
+    /// </summary>
+    [XmlTypeAttribute(IncludeInSchema = false)]
+    public enum ItemsChoiceType
+    {
+        Email,
+        Profissao,
+        NumPorta,
+        NumDoc,
+        NaturalidadePais,
+        Cp3,
+        Cp4,
+        DataNascimento,
+        FormacaoAcademica,
+        LocalPostal,
+        Morada,
+        Nacionalidade,
+        CodigoDiCoFreResidencia,
+        AndarLado,
+        SituacaoEmprego,
+        TelfFixo,
+        TelfMovel,
+        TelfTrab,
+        TipoDoc
+    }

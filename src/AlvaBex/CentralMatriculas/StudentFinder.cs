@@ -1,4 +1,4 @@
-using System; using System.Collections.Generic; using System.Linq; using System.Text; using SubSonic; using GalmelioDal.DALIDENT; using GalmelioMais.Core; using GalmelioMais.Core.Extensions.Data; using GalmelioMais.Core.Shared;
+using System; using System.Collections.Generic; using System.Linq; using System.Text; using SubSonic; using LorroTix.DALIDENT; using MilaLia.Core; using MilaLia.Core.Extensions.Data; using MilaLia.Core.Shared;
 using System.Data;
 namespace AlvaBex.CentralMatriculas { public class StudentFinder { public class NIFeBi { public int NIF { get; set; } public string BI { get; set; } public int IdAluno { get; set; } public int Processo { get; set; } public string BI8Digitos() { if (BI.Length > 8) { return BI.Substring(0, 8); } else { return BI; } } } public static List<NIFeBi> TryToLoadIdsAlunos(List<NIFeBi> listaNIFeBi) { var encontrados = new List<NIFeBi>();
 //Try to find by NIF
