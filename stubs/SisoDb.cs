@@ -24,6 +24,7 @@ namespace SisoDb
     public sealed class Session : IDisposable
     {
         private readonly MySqlConnection connection;
+        private readonly HashSet<Type> tablesEnsured = new HashSet<Type>();
 
         internal Session(string connectionString)
         {
@@ -70,8 +71,9 @@ namespace SisoDb
         private MySqlCommand Command<T>(string sql, object document = null, object id = null)
         {
             string table = "`" + typeof(T).Name + "`";
-            using (var create = new MySqlCommand("CREATE TABLE IF NOT EXISTS " + table + " (Id INT AUTO_INCREMENT PRIMARY KEY, Json LONGTEXT NOT NULL)", connection))
-                create.ExecuteNonQuery();
+            if (tablesEnsured.Add(typeof(T)))
+                using (var create = new MySqlCommand("CREATE TABLE IF NOT EXISTS " + table + " (Id INT AUTO_INCREMENT PRIMARY KEY, Json LONGTEXT NOT NULL)", connection))
+                    create.ExecuteNonQuery();
 
             var command = new MySqlCommand(string.Format(sql, table), connection);
             command.Parameters.AddWithValue("@json", JsonConvert.SerializeObject(document));
