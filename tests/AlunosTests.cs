@@ -77,7 +77,8 @@ namespace AlvaBex.Tests
             {
                 new StudentFinder.NIFeBi { NIF = 111111111, BI = "   " },
                 new StudentFinder.NIFeBi { NIF = 0, BI = "B2222222" },
-                new StudentFinder.NIFeBi { NIF = 0, BI = "33333333ZZ1" }
+                new StudentFinder.NIFeBi { NIF = 0, BI = "33333333ZZ1" },
+                new StudentFinder.NIFeBi { NIF = 111111111, BI = null }
             });
 
             Assert.Equal(new[] { $"{porNif} 1 111111111 ", $"{porDocumento} 2 0 B2222222", $"{porDocumento} 2 0 B2222222", $"{porPrefixo} 3 0 33333333" },

@@ -473,7 +473,7 @@ namespace AlvaBex.CentralCandidaturas
                         {
                             if (agupaNome.Where(x => x.CodAno == ano).ToList().Count > 1)
                             {
-                                lCandidaturasDuplicados.AddRange(agupaNome.ToList());
+                                lCandidaturasDuplicados.AddRange(agupaNome.Except(lCandidaturasDuplicados).ToList());
                             }
                         }
                     }
