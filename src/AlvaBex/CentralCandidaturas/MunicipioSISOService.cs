@@ -350,7 +350,7 @@ namespace AlvaBex.CentralCandidaturas
                 return session.Query<Candidatura>()
                               .Where(c => c.AnoLetivo == anoletivo
                                   && c.CodAno == codAno)
-                              .ToList().ToList();
+                              .ToList();
 
 
             }
@@ -368,7 +368,7 @@ namespace AlvaBex.CentralCandidaturas
             {
                 return session.Query<Candidatura>()
                               .Where(c => c.AnoLetivo == anoLetivo)
-                              .ToList().ToList();
+                              .ToList();
             }
             finally
             {
@@ -618,7 +618,7 @@ namespace AlvaBex.CentralCandidaturas
                 return session.Query<Candidatura>()
                               .Where(c => c.AnoLetivo == anoLetivo
                                   && c.PKAluno == pkAluno)
-                              .ToList().ToList();
+                              .ToList();
             }
             finally
             {
@@ -668,7 +668,7 @@ namespace AlvaBex.CentralCandidaturas
 
             try
             {
-                return session.Query<Candidatura>().Where(c => c.AnoLetivo == anoLetivo && c.PKAluno == 0).ToList().ToList();
+                return session.Query<Candidatura>().Where(c => c.AnoLetivo == anoLetivo && c.PKAluno == 0).ToList();
             }
             finally
             {
@@ -685,7 +685,7 @@ namespace AlvaBex.CentralCandidaturas
                 return session.Query<Candidatura>()
                               .Where(c => c.AnoLetivo == anoLetivo
                                   && c.numeroDeIdentificacao == nif)
-                              .ToList().ToList();
+                              .ToList();
             }
             finally
             {
@@ -702,7 +702,7 @@ namespace AlvaBex.CentralCandidaturas
                 return session.Query<Candidatura>()
                               .Where(c => c.AnoLetivo == anoLetivo
                                   && c.Processo == processo)
-                              .ToList().ToList();
+                              .ToList();
             }
             finally
             {
@@ -719,7 +719,7 @@ namespace AlvaBex.CentralCandidaturas
                 return session.Query<Candidatura>()
                               .Where(c => c.AnoLetivo == anoLetivo
                                   && c.CodigoInterno == codigoInterno)
-                              .ToList().ToList();
+                              .ToList();
             }
             finally
             {
@@ -737,7 +737,7 @@ namespace AlvaBex.CentralCandidaturas
                               .Where(c => c.AnoLetivo == anoLetivo
                                   && c.CodigoInterno == codigoInterno
                                   && c.CodAno == anoCurricular)
-                              .ToList().ToList();
+                              .ToList();
             }
             finally
             {
@@ -773,7 +773,7 @@ namespace AlvaBex.CentralCandidaturas
                               .Where(c => c.AnoLetivo == anoLetivo
                                   && c.numeroDeIdentificacao == nif
                                   && c.CodAno == AnoCurricular)
-                              .ToList().ToList();
+                              .ToList();
             }
             finally
             {
@@ -809,7 +809,7 @@ namespace AlvaBex.CentralCandidaturas
                               .Where(c => c.AnoLetivo == anoLetivo
                                   && c.Processo == processo
                                   && c.CodAno == anoCurricular)
-                              .ToList().ToList();
+                              .ToList();
             }
             finally
             {
@@ -847,7 +847,7 @@ namespace AlvaBex.CentralCandidaturas
                               .Where(c => c.AnoLetivo == anoLetivo
                                   && c.PKAluno == pkAluno
                                   && c.CodAno == AnoCurricular)
-                              .ToList().ToList();
+                              .ToList();
             }
             finally
             {
@@ -893,7 +893,7 @@ namespace AlvaBex.CentralCandidaturas
                       && c.CodigoPostalResidenciaEncEduc != ""
                       && c.CodInfluenciaMoradaResidenciaEncEduc == ""
                       && c.CodAno == anoCurricular)
-                   .ToList().ToList();
+                   .ToList();
             }
             finally
             {
@@ -934,7 +934,7 @@ namespace AlvaBex.CentralCandidaturas
                       && (c.numeroDeIdentificacao == ""
                       || c.numeroDeIdentificacao == "0")
                       && c.CodAno == anoCurricular)
-                  .ToList().ToList();
+                  .ToList();
             }
             finally
             {
@@ -955,7 +955,7 @@ namespace AlvaBex.CentralCandidaturas
                       && (c.numeroDeIdentificacao == ""
                       || c.numeroDeIdentificacao == "0")
                       && c.CodigoInterno == "")
-                  .ToList().ToList();
+                  .ToList();
             }
             finally
             {
@@ -1044,7 +1044,7 @@ namespace AlvaBex.CentralCandidaturas
                     && c.PKAluno > 0
                     && c.CodEscolaAtual == 0
                     && c.CodAgrupamentoAtual == 0
-                    ).ToList().ToList();
+                    ).ToList();
             }
             finally
             {
@@ -1080,9 +1080,9 @@ namespace AlvaBex.CentralCandidaturas
 
             try
             {
-                List<Candidatura> lCandidaturasComReferenciaDePostoDeTrabalho = session.Query<Candidatura>().ToList().ToList();
+                List<Candidatura> lCandidaturasComReferenciaDePostoDeTrabalho = session.Query<Candidatura>().ToList();
                 var candidaturasDoAno = session.Query<Candidatura>()
-                    .Where(c => c.AnoLetivo == anoLetivo).ToList().ToList();
+                    .Where(c => c.AnoLetivo == anoLetivo).ToList();
 
                 var semAreaInfluencia = session.Query<Candidatura>()
                     .Where(c => c.AnoLetivo == anoLetivo && c.CodigoPostalResidenciaEncEduc != "" &&
