@@ -1080,24 +1080,20 @@ namespace AlvaBex.CentralCandidaturas
 
             try
             {
-                List<Candidatura> lCandidaturasComReferenciaDePostoDeTrabalho = session.Query<Candidatura>().ToList();
+                List<Candidatura> lCandidaturasNoLimbo = session.Query<Candidatura>().ToList();
                 var candidaturasDoAno = session.Query<Candidatura>()
                     .Where(c => c.AnoLetivo == anoLetivo).ToList();
-
-                var semAreaInfluencia = session.Query<Candidatura>()
-                    .Where(c => c.AnoLetivo == anoLetivo && c.CodigoPostalResidenciaEncEduc != "" &&
-                        c.CodInfluenciaMoradaResidenciaEncEduc == "").ToList();
 
                 foreach (Candidatura item in candidaturasDoAno)
                 {
                     // First always finds the item here because the first list holds every
                     // application, including those of the year.
-                    var existe = lCandidaturasComReferenciaDePostoDeTrabalho.First(x => x.Id == item.Id);
+                    var existe = lCandidaturasNoLimbo.First(x => x.Id == item.Id);
                     if (existe != null)
-                        lCandidaturasComReferenciaDePostoDeTrabalho.RemoveAll(c => c.Id == existe.Id);
+                        lCandidaturasNoLimbo.RemoveAll(c => c.Id == existe.Id);
                 }
 
-                lCandidaturasComReferenciaDePostoDeTrabalho.ForEach(x =>
+                lCandidaturasNoLimbo.ForEach(x =>
                 {
                     Save(x);
                 });
