@@ -1002,13 +1002,11 @@ namespace AlvaBex.CentralCandidaturas
 
             try
             {
-                var lCandidatura = session.Query<Candidatura>()
+                return session.Query<Candidatura>()
                    .Where(c => c.AnoLetivo == anoLetivo
                       && c.CodAno == anoCurricular)
                    .ToList().Where(c => c.Linhas.Any(l => l.CodigoCurso == 0 &&
                         lCodEscolasAgrupamento.Contains(l.CodigoEscola.ToString()))).ToList();
-
-                return lCandidatura;
             }
             finally
             {
@@ -1022,12 +1020,10 @@ namespace AlvaBex.CentralCandidaturas
         /// </summary>
         public static List<LorroTix.DALIDENT.EscolasAgrupamento> EscolasAgrupamento()
         {
-            List<LorroTix.DALIDENT.EscolasAgrupamento> lEscolasAgrupamento = LorroTix.DALIDENT.DB.Select()
+            return LorroTix.DALIDENT.DB.Select()
                 .From(LorroTix.DALIDENT.EscolasAgrupamento.Schema)
                 .Where(LorroTix.DALIDENT.EscolasAgrupamento.Columns.Activa).IsEqualTo(true)
                 .ExecuteAsCollection<LorroTix.DALIDENT.EscolasAgrupamentoCollection>().ToList();
-
-            return lEscolasAgrupamento;
         }
 
         /// <summary>
